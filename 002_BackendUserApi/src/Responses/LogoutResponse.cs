@@ -1,0 +1,7 @@
+namespace Backend.UserApi.Responses
+{
+    public class LogoutResponse : BaseResponse
+    {
+        internal LogoutResponse() { }
+    }
+}

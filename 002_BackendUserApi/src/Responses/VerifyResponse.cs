@@ -1,0 +1,7 @@
+namespace Backend.UserApi.Responses
+{
+    public class VerifyResponse : BaseResponse
+    {
+        internal VerifyResponse() { }
+    }
+}

@@ -1,0 +1,22 @@
+using System;
+
+namespace NorroFen.SudoVpnProviderExe
+{
+    public class NetworkUnavailableException : Exception
+    {
+        public NetworkUnavailableException() : base("Network unavailable.")
+        {
+            this.HResult = ExceptionHelper.MakeHResult(4, 1011);
+        }
+
+        public NetworkUnavailableException(string message) : base(message)
+        {
+            this.HResult = ExceptionHelper.MakeHResult(4, 1011);
+        }
+
+        public NetworkUnavailableException(string message, Exception inner) : base(message, inner)
+        {
+            this.HResult = ExceptionHelper.MakeHResult(4, 1011);
+        }
+    }
+}

@@ -1,0 +1,22 @@
+using System;
+
+namespace NorroFen.SudoVpnProviderExe
+{
+    public class VpnAlreadyConnectedException : Exception
+    {
+        public VpnAlreadyConnectedException() : base("Vpn already connected.")
+        {
+            this.HResult = ExceptionHelper.MakeHResult(4, 1002);
+        }
+
+        public VpnAlreadyConnectedException(string message) : base(message)
+        {
+            this.HResult = ExceptionHelper.MakeHResult(4, 1002);
+        }
+
+        public VpnAlreadyConnectedException(string message, Exception inner) : base(message, inner)
+        {
+            this.HResult = ExceptionHelper.MakeHResult(4, 1002);
+        }
+    }
+}

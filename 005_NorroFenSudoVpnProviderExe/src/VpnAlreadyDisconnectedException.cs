@@ -1,0 +1,22 @@
+using System;
+
+namespace NorroFen.SudoVpnProviderExe
+{
+    public class VpnAlreadyDisconnectedException : Exception
+    {
+        public VpnAlreadyDisconnectedException() : base("Vpn already disconnected.")
+        {
+            this.HResult = ExceptionHelper.MakeHResult(4, 1004);
+        }
+
+        public VpnAlreadyDisconnectedException(string message) : base(message)
+        {
+            this.HResult = ExceptionHelper.MakeHResult(4, 1004);
+        }
+
+        public VpnAlreadyDisconnectedException(string message, Exception inner) : base(message, inner)
+        {
+            this.HResult = ExceptionHelper.MakeHResult(4, 1004);
+        }
+    }
+}
