@@ -132,7 +132,7 @@ namespace NorroFen.SudoVpnProviderTests
         {
             // IkeV2 is treated as a supported protocol; with no server in the config, the engine
             // must still be called with a null location.
-            SudoVpnConfiguration config = new SudoVpnConfiguration { Protocol = SudoVpnProtocol.IkeV2 };
+            SudoVpnConfiguration config = new SudoVpnConfiguration { Protocol = SudoVpnProtocol.IKEv2 };
             _ = isdkMock.Setup(x => x.IsConnected).Returns(false);
             _ = isdkMock.Setup(x => x.IsConnecting).Returns(false);
             isdkMock.Setup(x => x.Connect(null, It.IsAny<IConnectionConfiguration>(), It.IsAny<CancellationToken>())).Verifiable();
@@ -214,9 +214,9 @@ namespace NorroFen.SudoVpnProviderTests
             // IsDisposed is set to true and SetKillSwitchOptions is still expected to set the
             // flags, so these setters must not depend on the engine being live.
             _ = isdkMock.Setup(x => x.IsDisposed).Returns(true);
-            TestKillSwitchOptions disabled = new TestKillSwitchOptions { KillSwitchPolicy = KillSwitchPolicy.Disabled };
-            TestKillSwitchOptions onlyLan = new TestKillSwitchOptions { KillSwitchPolicy = KillSwitchPolicy.OnlyLan };
-            TestKillSwitchOptions onlyVpnNoLan = new TestKillSwitchOptions { KillSwitchPolicy = KillSwitchPolicy.OnlyVpn };
+            TestKillSwitchOptions disabled = new TestKillSwitchOptions { KillSwitchPolicy = KillSwitchPolicy.AllowAllConnected };
+            TestKillSwitchOptions onlyLan = new TestKillSwitchOptions { KillSwitchPolicy = KillSwitchPolicy.AllowVpnOrLanConnected };
+            TestKillSwitchOptions onlyVpnNoLan = new TestKillSwitchOptions { KillSwitchPolicy = KillSwitchPolicy.AllowVpnConnectedOnly };
 
             defaultVpnProvider.SetKillSwitchOptions(accessToken, disabled);
             // Disabled maps to AllowOnlyVPNConnectivity = false; AllowLANTraffic is not checked
@@ -244,7 +244,7 @@ namespace NorroFen.SudoVpnProviderTests
             _ = isdkMock.Setup(x => x.AllowLANTraffic).Returns(true);
 
             // The reverse mapping: (true, true) reads back as OnlyLan.
-            Assert.That(defaultVpnProvider.GetKillSwitchOptions(accessToken).KillSwitchPolicy == KillSwitchPolicy.OnlyLan);
+            Assert.That(defaultVpnProvider.GetKillSwitchOptions(accessToken).KillSwitchPolicy == KillSwitchPolicy.AllowVpnOrLanConnected);
         }
 
         /// <summary>
@@ -257,7 +257,7 @@ namespace NorroFen.SudoVpnProviderTests
             _ = isdkMock.Setup(x => x.AllowOnlyVPNConnectivity).Returns(true);
             _ = isdkMock.Setup(x => x.AllowLANTraffic).Returns(false);
 
-            Assert.That(defaultVpnProvider.GetKillSwitchOptions(accessToken).KillSwitchPolicy == KillSwitchPolicy.OnlyVpn);
+            Assert.That(defaultVpnProvider.GetKillSwitchOptions(accessToken).KillSwitchPolicy == KillSwitchPolicy.AllowVpnConnectedOnly);
         }
 
         /// <summary>
@@ -272,7 +272,7 @@ namespace NorroFen.SudoVpnProviderTests
 
             // When only-VPN is false the policy is Disabled whatever the LAN flag holds, so
             // (false, true) and (false, false) both give Disabled.
-            Assert.That(defaultVpnProvider.GetKillSwitchOptions(accessToken).KillSwitchPolicy == KillSwitchPolicy.Disabled);
+            Assert.That(defaultVpnProvider.GetKillSwitchOptions(accessToken).KillSwitchPolicy == KillSwitchPolicy.AllowAllConnected);
         }
 
         /// <summary>
@@ -285,7 +285,7 @@ namespace NorroFen.SudoVpnProviderTests
             _ = isdkMock.Setup(x => x.AllowOnlyVPNConnectivity).Returns(false);
             _ = isdkMock.Setup(x => x.AllowLANTraffic).Returns(false);
 
-            Assert.That(defaultVpnProvider.GetKillSwitchOptions(accessToken).KillSwitchPolicy == KillSwitchPolicy.Disabled);
+            Assert.That(defaultVpnProvider.GetKillSwitchOptions(accessToken).KillSwitchPolicy == KillSwitchPolicy.AllowAllConnected);
         }
 
         /// <summary>

@@ -75,27 +75,6 @@ namespace NorroFen.SudoVpnProviderExe
             int dwReserved);
     }
 
-    /// <summary>
-    /// Interface: IClassFactory
-    /// GUID:      00000001-0000-0000-c000-000000000046
-    /// </summary>
-    [ComVisible(true)]
-    [Guid("00000001-0000-0000-c000-000000000046")]
-    [InterfaceType(ComInterfaceType.InterfaceIsIUnknown)]
-    [ComImport()]
-    interface IClassFactory
-    {
-        void CreateInstance(
-            [MarshalAs(UnmanagedType.Interface)]
-            object pUnkOuter,
-            ref Guid riid,
-            out System.IntPtr ppvObject);
-
-        void LockServer(
-            [MarshalAs(UnmanagedType.Bool)]
-            bool fLock);
-    }
-
     [ComVisible(true)]
     class BasicClassFactory<T> : IClassFactory where T : new()
     {

@@ -156,19 +156,19 @@ namespace NorroFen.SudoVpnProviderExe
 
             switch ((uint)hr)
             {
-                case RpcConstants.S_OK:
+                case Ole32Constants.S_OK:
                     _initialized = true;
                     break;
 
                 // S_FALSE means the thread was already initialized in the same model. _initialized
                 // stays false, so Dispose will not call CoUninitialize for this scope.
-                case RpcConstants.S_FALSE:
+                case Ole32Constants.S_FALSE:
                     // nop / _initialized == false
                     break;
 
                 // RPC_E_CHANGED_MODE means the thread already has the other model. The existing
                 // model is kept rather than treated as an error.
-                case RpcConstants.RPC_E_CHANGED_MODE:
+                case Ole32Constants.RPC_E_CHANGED_MODE:
                     System.Console.WriteLine("COM apartment already initialized in a different mode. Skipping reinitialization.");
                     _initialized = false;
                     break;

@@ -1,0 +1,45 @@
+using System;
+using System.Runtime.InteropServices;
+using System.Runtime.InteropServices.ComTypes;
+using SYSKIND = System.Runtime.InteropServices.ComTypes.SYSKIND;
+using TYPELIBATTR = System.Runtime.InteropServices.ComTypes.TYPELIBATTR;
+
+namespace NorroFen.SudoVpnProviderExe
+{
+    /// <summary>
+    /// Registers and unregisters the type library at a path through the Windows type library API
+    /// in oleaut32. Failures are thrown as their HRESULTs.
+    /// </summary>
+    static class TypeLib
+    {
+        const int REGKIND_REGISTER = 1;
+        const int REGKIND_NONE = 2;
+
+        [DllImport("oleaut32.dll", CharSet = CharSet.Unicode, PreserveSig = false)]
+        static extern ITypeLib LoadTypeLibEx(string szFile, int regkind);
+
+        [DllImport("oleaut32.dll", PreserveSig = false)]
+        static extern void UnRegisterTypeLib(ref Guid libID, short wVerMajor, short wVerMinor, int lcid, SYSKIND syskind);
+
+        public static void Register(string tlbPath)
+        {
+            Marshal.ReleaseComObject(LoadTypeLibEx(tlbPath, REGKIND_REGISTER));
+        }
+
+        public static void Unregister(string tlbPath)
+        {
+            var typeLib = LoadTypeLibEx(tlbPath, REGKIND_NONE);
+            typeLib.GetLibAttr(out IntPtr attrPtr);
+            try
+            {
+                var attr = Marshal.PtrToStructure<TYPELIBATTR>(attrPtr);
+                UnRegisterTypeLib(ref attr.guid, attr.wMajorVerNum, attr.wMinorVerNum, attr.lcid, attr.syskind);
+            }
+            finally
+            {
+                typeLib.ReleaseTLibAttr(attrPtr);
+                Marshal.ReleaseComObject(typeLib);
+            }
+        }
+    }
+}
