@@ -100,7 +100,7 @@ namespace NorroFen.SudoVpnProviderExe
             protected override void OnStop()
             {
                 _logger.Information("Service stopping...");
-                Stop();
+                Program.Stop();
                 _logger.Information("Service stopped.");
             }
         }
