@@ -21,7 +21,11 @@ namespace VpnSDK.Enums
         OpenVPNTCP,
         WireGuard,
         Automatic = AUTOMATIC,
-        WireGuardUdp = WireGuard
+        WireGuardUdp = WireGuard,
+        Wireguard = WireGuard,
+        RasProtocol = IKEv2,
+        OpenVpnProtocol = OpenVPNTCP,
+        AllProtocols = AUTOMATIC
     }
 
     public enum VpnManagerType
@@ -43,5 +47,70 @@ namespace VpnSDK.Enums
         InProgress,
         Authenticated,
         NotAuthenticated
+    }
+
+    public enum RefreshLocationListStatus
+    {
+        Unknown,
+        InProgress,
+        Completed
+    }
+
+    public enum OperationStatus
+    {
+        Unknown,
+        Completed
+    }
+
+    public enum OpenVpnCipherType
+    {
+        Aes128Cbc,
+        Aes256Cbc
+    }
+
+    public enum NetworkProtocolType
+    {
+        Udp,
+        Tcp
+    }
+
+    public enum DriverInstallResult
+    {
+        Success
+    }
+
+    public enum DriverUninstallResult
+    {
+        Success
+    }
+
+    /// <summary>
+    /// Account statuses as InvalidAccountException carries them; no caller names one.
+    /// </summary>
+    public enum AccountStatus
+    {
+    }
+}
+
+namespace VpnSDK.Common.Enums
+{
+    public enum SplitTunnelMode
+    {
+        Disabled,
+        Enabled
+    }
+
+    public enum DnsFilteringMode
+    {
+        Disabled,
+        Enabled
+    }
+}
+
+namespace VpnSDK.Private.OpenVpn.Enums
+{
+    public enum OpenVpnTapAdapter
+    {
+        Wintun
     }
 }

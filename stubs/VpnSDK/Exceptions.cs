@@ -24,3 +24,20 @@ namespace VpnSDK
         public APIException(string message) : base(ErrorType.InvalidApiRequest, message) { }
     }
 }
+
+namespace VpnSDK
+{
+    /// <summary>
+    /// An account refused for its status; this stand-in's accounts are all in order, so it never
+    /// throws one.
+    /// </summary>
+    public class InvalidAccountException : BaseSDKException
+    {
+        public InvalidAccountException(AccountStatus? accountStatus, string message) : base(ErrorType.AuthenticationFailed, message)
+        {
+            AccountStatus = accountStatus;
+        }
+
+        public AccountStatus? AccountStatus { get; }
+    }
+}

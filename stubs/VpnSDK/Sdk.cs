@@ -12,9 +12,13 @@ using System.Linq;
 using System.Net;
 using System.Threading;
 using System.Threading.Tasks;
+using VpnSDK.Common.Enums;
+using VpnSDK.Common.Interfaces;
+using VpnSDK.DnsMonitor.DTO;
 using VpnSDK.DTO;
 using VpnSDK.Enums;
 using VpnSDK.Interfaces;
+using VpnSDK.TrafficOptimizer.DTO;
 
 namespace VpnSDK
 {
@@ -35,6 +39,17 @@ namespace VpnSDK
         public bool IsDisconnecting => status == ConnectionStatus.DISCONNECTING;
         public bool AllowOnlyVPNConnectivity { get; set; }
         public bool AllowLANTraffic { get; set; }
+        public bool AllowLocalAdaptersWhenConnected { get; set; }
+        public bool DisableDNSLeakProtection { get; set; }
+        public bool DisableIPv6LeakProtection { get; set; }
+        public bool IsSplitTunnelEnabled { get; set; }
+        public SplitTunnelMode SplitTunnelMode { get; set; }
+        public List<SplitTunnelApp> SplitTunnelAllowedApps { get; set; }
+        public List<SplitTunnelDomain> SplitTunnelAllowedDomains { get; set; }
+        public DnsFilteringMode DnsFilterMode { get; set; }
+        public bool IsTapDriverInstalled { get; private set; }
+        internal TrafficOptimizerConfig TrafficOptimizerConfig { get; private set; }
+        internal DnsMonitoringConfig DnsMonitoringConfig { get; private set; }
         public ReadOnlyObservableCollection<ILocation> Locations { get; }
         public IConnectionInfo ActiveConnectionInformation { get; private set; }
 
@@ -49,14 +64,35 @@ namespace VpnSDK
         }
 
         public event ConnectionStatusChangedHandler VpnConnectionStatusChanged;
+        public event SDKEventHandler<ConnectionStatus> BeforeConnectionStateFiltersApplied;
+        public event SDKEventHandler<AuthenticationStatus> AuthenticationStatusChanged;
+        public event SDKEventHandler<RefreshLocationListStatus> LocationsRefreshStatusChanged;
+        public event SDKEventHandler<OperationStatus> TapDeviceInstallationStatusChanged;
+#pragma warning disable CS0067 // this stand-in has no network errors to report
+        public event SDKEventHandler<ISDKError> ErrorRaised;
+#pragma warning restore CS0067
 
-        public async Task Login(string username, string password)
+        public Task Login(string username, string password)
         {
-            if (!Data("account").Any(a => a[1] == username && a[2] == password))
+            return LogIn(Data("account").FirstOrDefault(a => a[1] == username && a[2] == password), "Invalid username or password.");
+        }
+
+        public async Task<AuthenticationResult> LoginWithAuthTokens(string accessToken, string refreshToken)
+        {
+            await LogIn(Data("account").FirstOrDefault(a => a[3] == accessToken), "Invalid authentication token.");
+            return new AuthenticationResult();
+        }
+
+        async Task LogIn(string[] account, string failure)
+        {
+            AuthenticationStatusChanged?.Invoke(this, AuthenticationStatus.InProgress);
+            if (account == null)
             {
-                throw new AuthenticationException("Invalid username or password.");
+                AuthenticationStatusChanged?.Invoke(this, AuthenticationStatus.NotAuthenticated);
+                throw new AuthenticationException(failure);
             }
-            User = new User { VpnCredential = new NetworkCredential(username, password) };
+            User = new User { VpnCredential = new NetworkCredential(account[1], account[2]), EmailAddress = account[1] };
+            AuthenticationStatusChanged?.Invoke(this, AuthenticationStatus.Authenticated);
             await RefreshServerInfo();
         }
 
@@ -68,12 +104,9 @@ namespace VpnSDK
 
         public async Task RefreshServerInfo()
         {
+            LocationsRefreshStatusChanged?.Invoke(this, RefreshLocationListStatus.InProgress);
             locations.Clear();
-            if (User == null)
-            {
-                return;
-            }
-            foreach (var l in Data("location"))
+            foreach (var l in User == null ? new string[0][] : Data("location"))
             {
                 locations.Add(new Region
                 {
@@ -86,6 +119,7 @@ namespace VpnSDK
                     ServerAddress = IPAddress.Parse(l[8])
                 });
             }
+            LocationsRefreshStatusChanged?.Invoke(this, RefreshLocationListStatus.Completed);
         }
 
         public async Task Connect(ILocation location, IConnectionConfiguration configuration, CancellationToken cancellationToken = default)
@@ -107,9 +141,20 @@ namespace VpnSDK
                 Location = location,
                 ServerIp = (location as Region)?.ServerAddress,
                 Protocol = automatic ? location.AvailableProtocols.First() : configuration.ConnectionType,
+                IsAutomaticProtocolUsed = automatic,
                 Configuration = configuration
             };
             SetStatus(ConnectionStatus.CONNECTED);
+        }
+
+        public Task Connect(ILocation location, List<IConnectionConfiguration> configurations, CancellationToken cancellationToken = default)
+        {
+            var offered = configurations.FirstOrDefault(c => location.AvailableProtocols.Contains(c.ConnectionType));
+            if (offered == null)
+            {
+                throw new ArgumentException($"Location {location.Id} offers none of the given protocols.", nameof(configurations));
+            }
+            return Connect(location, offered, cancellationToken);
         }
 
         public async Task Disconnect()
@@ -123,6 +168,47 @@ namespace VpnSDK
             SetStatus(ConnectionStatus.DISCONNECTED);
         }
 
+        public async Task<bool> SaveAccountMetadata(Dictionary<string, string> metadata)
+        {
+            if (!(User is User user))
+            {
+                return false;
+            }
+            user.Metadata = new Dictionary<string, string>(metadata);
+            return true;
+        }
+
+        public void SetTrafficOptimizerConfig(TrafficOptimizerConfig config)
+        {
+            TrafficOptimizerConfig = config;
+        }
+
+        public void SetDnsMonitorConfig(DnsMonitoringConfig config)
+        {
+            DnsMonitoringConfig = config;
+        }
+
+        public async Task<DriverInstallResult> InstallTapDriver()
+        {
+            IsTapDriverInstalled = true;
+            TapDeviceInstallationStatusChanged?.Invoke(this, OperationStatus.Completed);
+            return DriverInstallResult.Success;
+        }
+
+        public async Task<DriverUninstallResult> UninstallTapDriver()
+        {
+            IsTapDriverInstalled = false;
+            TapDeviceInstallationStatusChanged?.Invoke(this, OperationStatus.Completed);
+            return DriverUninstallResult.Success;
+        }
+
+        /// <summary>
+        /// There is no split tunnel driver service here, so there is nothing to stop or remove.
+        /// </summary>
+        public bool StopSplitTunnelDriverService(bool wait) => true;
+
+        public bool UninstallSplitTunnelDriverService(bool wait) => true;
+
         public void Dispose()
         {
             IsDisposed = true;
@@ -132,6 +218,7 @@ namespace VpnSDK
         {
             var previous = status;
             status = next;
+            BeforeConnectionStateFiltersApplied?.Invoke(this, next);
             VpnConnectionStatusChanged?.Invoke(this, previous, next);
         }
 
@@ -147,6 +234,10 @@ namespace VpnSDK
     internal class User : IUser
     {
         public NetworkCredential VpnCredential { get; set; }
+        public string EmailAddress { get; set; }
+        public DateTime? AccessTokenExpiry => null;
+        public DateTime? SubscriptionExpiry => null;
+        public Dictionary<string, string> Metadata { get; set; }
     }
 
     internal class Region : IRegion, IServer
@@ -166,8 +257,11 @@ namespace VpnSDK
         public ILocation Location { get; set; }
         public IPAddress ServerIp { get; set; }
         public NetworkConnectionType Protocol { get; set; }
+        public bool IsAutomaticProtocolUsed { get; set; }
         public IConnectionConfiguration Configuration { get; set; }
         public bool IsKillKwitchOn => Sdk.AllowOnlyVPNConnectivity;
         public bool IsLanTrafficAllowed => Sdk.AllowLANTraffic;
+        public bool IsDnsProtected => !Sdk.DisableDNSLeakProtection;
+        public bool IsIPv6Protected => !Sdk.DisableIPv6LeakProtection;
     }
 }
