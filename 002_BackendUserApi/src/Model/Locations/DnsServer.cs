@@ -1,0 +1,11 @@
+using System.Runtime.Serialization;
+
+namespace Backend.UserApi.Model.Locations
+{
+    [DataContract]
+    public class DnsServer
+    {
+        [DataMember(Name = "address")]
+        public string Address { get; set; }
+    }
+}
