@@ -165,6 +165,50 @@ namespace NorroFen.SudoVpnProviderTests
         }
 
         [Test]
+        public void WireGuard_Session_Connects_Updates_And_Disconnects()
+        {
+            var connect = backend.WireguardConnectAsync(new WireguardConnectParams("127.0.0.2", IPAddress.Parse("127.0.0.2"), "client-public-key")).Result;
+            Assert.That(connect.SessionId, Is.Not.Empty);
+            Assert.That((connect.ConnectIP, connect.ConnectPort, connect.TTL), Is.EqualTo(("127.0.0.2", 51820, 3600L)));
+
+            var session = new WireguardSessionParams("127.0.0.2", connect.SessionId);
+            Assert.That(backend.WireguardUpdateAsync(session).Result.TTL, Is.EqualTo(3600));
+            Assert.That(backend.WireguardDisconnectAsync(session).Result, Is.True);
+            Assert.That(backend.WireguardUpdateAsync(session).Result.TTL, Is.EqualTo(0));
+        }
+
+        [Test]
+        public void Remote_Files_Are_Fetched_By_The_Hashes_Of_The_Remote_Config()
+        {
+            var remote = backend.RemoteConfigAsync(new RemoteConfigParams(token)).Result;
+            var server = new Backend.UserApi.Model.ProvidedServer { Name = "us-nyc-1" };
+
+            var bypass = backend.BypassDomainsAsync(new BypassDomainsParams(carrier, server, remote.ByPassHash)).Result;
+            Assert.That(bypass.Domains, Is.EqualTo(new[] { "intranet.example.com", "printer.local", "updates.example.org" }));
+            var rules = backend.NetworkRulesAsync(new NetworkRulesParams(carrier, server, remote.ClientNetworksListHash)).Result;
+            Assert.That(rules.Rules, Does.StartWith("{\"rules\""));
+
+            Assert.That(backend.BypassDomainsAsync(new BypassDomainsParams(carrier, server, remote.ClientNetworksListHash)).Result.Domains, Is.Empty);
+        }
+
+        [Test]
+        public void Unreachable_Servers_Give_The_Empty_Answer()
+        {
+            var nowhere = new Backend.UserApi.Model.ProvidedServer { Name = "nowhere" };
+            Assert.That(backend.BypassDomainsAsync(new BypassDomainsParams(carrier, nowhere, "hash")).Result.Domains, Is.Empty);
+            Assert.That(backend.NetworkRulesAsync(new NetworkRulesParams(carrier, nowhere, "hash")).Result.Rules, Is.Empty);
+            Assert.That(backend.WireguardConnectAsync(new WireguardConnectParams("127.0.0.9", IPAddress.Parse("127.0.0.9"), "key")).Result.SessionId, Is.Null);
+            Assert.That(backend.WireguardDisconnectAsync(new WireguardSessionParams("127.0.0.9", "session")).Result, Is.False);
+        }
+
+        [Test]
+        public void Bypass_List_Takes_One_Domain_A_Line()
+        {
+            var list = new Backend.UserApi.Mappers.BypassDomainsResponseMapper().FromResponse("a.example\r\n\r\n  b.example  \nc.example\n");
+            Assert.That(list.Domains, Is.EqualTo(new[] { "a.example", "b.example", "c.example" }));
+        }
+
+        [Test]
         public void Backend_Address_And_Its_Ips()
         {
             Assert.That(backend.GetCurrentBackendAddress(), Is.EqualTo(new Uri($"http://127.0.0.1:{port}/")));

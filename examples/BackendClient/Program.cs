@@ -2,6 +2,7 @@
 // command line, it logs in and calls each user route once, printing the main fields of each answer.
 using System;
 using System.Linq;
+using System.Net;
 using Backend.UserApi;
 using Backend.UserApi.Misc;
 using Backend.UserApi.Model.Nodes;
@@ -42,6 +43,13 @@ namespace BackendClient
             Print("credentials", credentials, $"{credentials.Name} {credentials.Ip}:{credentials.Port} {credentials.ProtocolType} user {credentials.UserName}");
             var provide = backend.ProvideAsync(new ProvideParams(token, country)).Result;
             Print("provide " + country.CountryCode, provide, $"{string.Join(", ", provide.ProvidedServers.Select(s => s.Name + " " + s.Address))}, {provide.ProtocolType}, until {provide.ExpireTime:u}");
+            var server = provide.ProvidedServers.First();
+            var publicKey = Convert.ToBase64String(Guid.NewGuid().ToByteArray().Concat(Guid.NewGuid().ToByteArray()).ToArray());
+            var session = backend.WireguardConnectAsync(new WireguardConnectParams(server.Address, IPAddress.Parse(server.Address), publicKey)).Result;
+            Console.WriteLine($"wireguard connect: session {session.SessionId}, server key {session.ServerPublicKey}, {session.InternalIP}/{session.InternalIPLength} via {session.ConnectIP}:{session.ConnectPort}, ttl {session.TTL}");
+            var update = backend.WireguardUpdateAsync(new WireguardSessionParams(server.Address, session.SessionId)).Result;
+            Console.WriteLine($"wireguard update: ttl {update.TTL}");
+            Console.WriteLine($"wireguard disconnect: {backend.WireguardDisconnectAsync(new WireguardSessionParams(server.Address, session.SessionId)).Result}");
             var counters = backend.CountersAsync(new CountersParams(token, args[1])).Result;
             Print("counters", counters, $"rx {counters.Rx}, tx {counters.Tx}");
             var traffic = backend.RemainingTrafficAsync(new RemainingTrafficParams(token)).Result;
@@ -50,6 +58,10 @@ namespace BackendClient
             Print("config", config, string.Join(", ", config.Config.Select(c => c.Key + "=" + c.Value)));
             var remoteConfig = backend.RemoteConfigAsync(new RemoteConfigParams(token)).Result;
             Print("remote config", remoteConfig, $"version {remoteConfig.CurrentVersion}, bypass list {remoteConfig.ByPassHash}, networks list {remoteConfig.ClientNetworksListHash}");
+            var bypass = backend.BypassDomainsAsync(new BypassDomainsParams(carrier, server, remoteConfig.ByPassHash)).Result;
+            Console.WriteLine($"bypass domains: {string.Join(", ", bypass.Domains)}");
+            var rules = backend.NetworkRulesAsync(new NetworkRulesParams(carrier, server, remoteConfig.ClientNetworksListHash)).Result;
+            Console.WriteLine($"network rules: {rules.Rules.Trim()}");
             var isVpn = backend.IsVpnAsync().Result;
             Print("is VPN", isVpn, $"connected {isVpn.IsConnected}");
             var feedback = backend.FeedbackAsync(new FeedbackParams(token, "Works well.")).Result;

@@ -6,7 +6,9 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Net;
 using System.Security.Cryptography;
+using System.Text.RegularExpressions;
 
 namespace BackendServer
 {
@@ -15,6 +17,9 @@ namespace BackendServer
         readonly List<string[]> data;
         readonly string folder;
         readonly ConcurrentDictionary<string, string[]> sessions = new ConcurrentDictionary<string, string[]>();
+        readonly ConcurrentDictionary<string, DateTime> wireguardSessions = new ConcurrentDictionary<string, DateTime>();
+        readonly string serverPublicKey = Convert.ToBase64String(Guid.NewGuid().ToByteArray().Concat(Guid.NewGuid().ToByteArray()).ToArray());
+        static readonly TimeSpan WireguardTtl = TimeSpan.FromHours(1);
 
         internal Backend(string folder)
         {
@@ -30,9 +35,15 @@ namespace BackendServer
         string[] Server(string name) => Rows("server").First(s => s[1] == name);
 
         /// <summary>
+        /// Where HTTPS is served: this machine's own address and the addresses of the servers.
+        /// </summary>
+        internal IEnumerable<IPAddress> HttpsAddresses() =>
+            new[] { "127.0.0.1" }.Concat(Rows("server").Select(s => s[2])).Distinct().Select(IPAddress.Parse);
+
+        /// <summary>
         /// Answers one request with its status, content type and body.
         /// </summary>
-        internal (int, string, string) Handle(string method, string target, string bearer, string body, string clientIp)
+        internal (int, string, string) Handle(string method, string target, string bearer, string body, string clientIp, string localIp)
         {
             var query = target.Contains("?") ? target.Substring(target.IndexOf('?') + 1) : "";
             var q = query.Split('&').Where(p => p.Contains("=")).ToDictionary(
@@ -41,8 +52,19 @@ namespace BackendServer
             var path = target.Split('?')[0].Trim('/');
             Console.WriteLine($"{method} /{path}");
 
+            var storage = Regex.Match(path, "^storage/project/([^/]+)/files/([^/]+)/([^/]+)$");
+            if (storage.Success)
+            {
+                return RemoteFile(storage.Groups[1].Value, storage.Groups[2].Value, storage.Groups[3].Value);
+            }
             switch (path)
             {
+                case "wireguard/connect":
+                    return WireguardConnect(body, localIp);
+                case "wireguard/update":
+                    return WireguardSession(body, true);
+                case "wireguard/disconnect":
+                    return WireguardSession(body, false);
                 case "user/login":
                     return Login(q);
                 case "user/verify":
@@ -177,6 +199,69 @@ namespace BackendServer
                 ["create_time"] = now,
                 ["expire_time"] = now + 3600
             }));
+        }
+
+        /// <summary>
+        /// Serves a remote file of the carrier by its kind and the hash of its content; anything
+        /// else is not found, with an empty body.
+        /// </summary>
+        (int, string, string) RemoteFile(string carrierId, string kind, string hash)
+        {
+            var file = Rows("file").FirstOrDefault(f => f[1] == kind);
+            if (carrierId != Rows("carrier").First()[1] || file == null || FileHash(file[2]) != hash)
+            {
+                return (404, "text/plain", "");
+            }
+            return (200, "text/plain", File.ReadAllText(Path.Combine(folder, file[2])));
+        }
+
+        /// <summary>
+        /// Opens a WireGuard session for the client's public key on the server the request reached.
+        /// </summary>
+        (int, string, string) WireguardConnect(string body, string localIp)
+        {
+            var key = Regex.Match(body, "\"public_key\"\\s*:\\s*\"([^\"]+)\"");
+            if (!key.Success)
+            {
+                return (400, "application/json", "");
+            }
+            var id = Guid.NewGuid().ToString("N");
+            wireguardSessions[id] = DateTime.UtcNow + WireguardTtl;
+            var number = wireguardSessions.Count % 250 + 2;
+            return Ok(Json(new Dictionary<string, object>
+            {
+                ["session_id"] = id,
+                ["server_public_key"] = serverPublicKey,
+                ["internal_ip"] = $"10.8.0.{number}",
+                ["internal_ip_len"] = "32",
+                ["internal_ip6"] = $"fd00:8::{number:x}",
+                ["internal_ip6_len"] = "128",
+                ["connect_ip"] = localIp,
+                ["connect_port"] = 51820,
+                ["connect_ip6"] = "",
+                ["rx_timeout"] = 180,
+                ["persistent_keepalive"] = 25,
+                ["ttl"] = (long)WireguardTtl.TotalSeconds
+            }));
+        }
+
+        /// <summary>
+        /// Answers for a known, unexpired session: update keeps it for another TTL, disconnect ends
+        /// it. An unknown session is not found, with an empty body.
+        /// </summary>
+        (int, string, string) WireguardSession(string body, bool keep)
+        {
+            var id = Regex.Match(body, "\"session_id\"\\s*:\\s*\"([^\"]+)\"").Groups[1].Value;
+            if (!wireguardSessions.TryRemove(id, out var expiry) || expiry < DateTime.UtcNow)
+            {
+                return (404, "application/json", "");
+            }
+            if (!keep)
+            {
+                return Ok(Json(Result("OK")));
+            }
+            wireguardSessions[id] = DateTime.UtcNow + WireguardTtl;
+            return Ok(Json(new Dictionary<string, object> { ["ttl"] = (long)WireguardTtl.TotalSeconds }));
         }
 
         Dictionary<string, object> RemoteConfig()
