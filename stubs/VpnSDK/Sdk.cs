@@ -141,8 +141,7 @@ namespace VpnSDK
                 Location = location,
                 ServerIp = (location as Region)?.ServerAddress,
                 Protocol = automatic ? location.AvailableProtocols.First() : configuration.ConnectionType,
-                IsAutomaticProtocolUsed = automatic,
-                Configuration = configuration
+                IsAutomaticProtocolUsed = automatic
             };
             SetStatus(ConnectionStatus.CONNECTED);
         }
@@ -258,7 +257,6 @@ namespace VpnSDK
         public IPAddress ServerIp { get; set; }
         public NetworkConnectionType Protocol { get; set; }
         public bool IsAutomaticProtocolUsed { get; set; }
-        public IConnectionConfiguration Configuration { get; set; }
         public bool IsKillKwitchOn => Sdk.AllowOnlyVPNConnectivity;
         public bool IsLanTrafficAllowed => Sdk.AllowLANTraffic;
         public bool IsDnsProtected => !Sdk.DisableDNSLeakProtection;
