@@ -31,7 +31,7 @@ namespace NorroFen.SudoVpnProviderTests
         Carrier carrier;
         string token;
 
-        internal static Process StartBackend(int port)
+        static Process StartBackend(int port)
         {
             var exe = Path.Combine(Path.GetDirectoryName(typeof(BackendServiceTests).Assembly.Location), "BackendServer.exe");
             var process = Process.Start(new ProcessStartInfo("mono", $"\"{exe}\" {port}") { UseShellExecute = false, RedirectStandardOutput = true });
@@ -39,7 +39,7 @@ namespace NorroFen.SudoVpnProviderTests
             return process;
         }
 
-        internal static int FreePort()
+        static int FreePort()
         {
             var listener = new TcpListener(IPAddress.Loopback, 0);
             listener.Start();
