@@ -1,11 +1,20 @@
+using System;
+
 namespace obrovo
 {
-  /// <summary>
-  /// How long ZalneVelSDK waits for the SDK's tasks, in milliseconds.
-  /// </summary>
-  public static class Constants
-  {
-    public const int WaitTimeMs = 30000;
-    public const int WaitTimeConnectMs = 60000;
-  }
+    class Constants
+    {
+        public Constants()
+        {}
+
+        /// <summary>
+        /// General wait limit in milliseconds, 35000 ms is 35 seconds.
+        /// </summary>
+        public static Int32 WaitTimeMs = 35000;
+        /// <summary>
+        /// Connect limit in milliseconds, 115000 ms is 115 seconds.
+        /// </summary>
+        public static Int32 WaitTimeConnectMs = 115000;
+        
+    }
 }
