@@ -15,25 +15,39 @@ namespace NorroFen.SudoVpnProviderExe
         const int REGKIND_REGISTER = 1;
         const int REGKIND_NONE = 2;
 
-        [DllImport("oleaut32.dll", CharSet = CharSet.Unicode, PreserveSig = false)]
-        static extern ITypeLib LoadTypeLibEx(string szFile, int regkind);
+        [DllImport("oleaut32.dll", CharSet = CharSet.Unicode)]
+        static extern int LoadTypeLibEx(string szFile, int regkind, out ITypeLib typeLib);
 
-        [DllImport("oleaut32.dll", PreserveSig = false)]
-        static extern void UnRegisterTypeLib(ref Guid libID, short wVerMajor, short wVerMinor, int lcid, SYSKIND syskind);
+        [DllImport("oleaut32.dll")]
+        static extern int UnRegisterTypeLib(ref Guid libID, short wVerMajor, short wVerMinor, int lcid, SYSKIND syskind);
+
+        static ITypeLib Load(string tlbPath, int regkind)
+        {
+            int hr = LoadTypeLibEx(tlbPath, regkind, out ITypeLib typeLib);
+            if (hr < 0)
+            {
+                Marshal.ThrowExceptionForHR(hr);
+            }
+            return typeLib;
+        }
 
         public static void Register(string tlbPath)
         {
-            Marshal.ReleaseComObject(LoadTypeLibEx(tlbPath, REGKIND_REGISTER));
+            Marshal.ReleaseComObject(Load(tlbPath, REGKIND_REGISTER));
         }
 
         public static void Unregister(string tlbPath)
         {
-            var typeLib = LoadTypeLibEx(tlbPath, REGKIND_NONE);
+            var typeLib = Load(tlbPath, REGKIND_NONE);
             typeLib.GetLibAttr(out IntPtr attrPtr);
             try
             {
                 var attr = Marshal.PtrToStructure<TYPELIBATTR>(attrPtr);
-                UnRegisterTypeLib(ref attr.guid, attr.wMajorVerNum, attr.wMinorVerNum, attr.lcid, attr.syskind);
+                int hr = UnRegisterTypeLib(ref attr.guid, attr.wMajorVerNum, attr.wMinorVerNum, attr.lcid, attr.syskind);
+                if (hr < 0)
+                {
+                    Marshal.ThrowExceptionForHR(hr);
+                }
             }
             finally
             {
