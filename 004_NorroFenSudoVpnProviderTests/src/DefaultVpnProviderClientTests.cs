@@ -130,6 +130,41 @@ namespace NorroFen.SudoVpnProviderTests
             Assert.That(holders, Is.Empty);
         }
 
+        /// <summary>
+        /// The provider's status handler is raised as the SDK's VpnConnectionStatusChanged raises it;
+        /// its task is done once the dead holder has left the list.
+        /// </summary>
+        [Test]
+        public void Status_Change_Reaches_Every_Callback_And_Drops_Only_Holders_Of_Dead_Clients()
+        {
+            var live = new Mock<IConnectionStatusCallback>();
+            var liveHolder = Holder("Live");
+            liveHolder.Setup(x => x.Retrieve()).Returns(live.Object);
+            var dead = new Mock<IConnectionStatusCallback>();
+            dead.Setup(x => x.OnStatusChanged(It.IsAny<SudoVpnConnectionStatus>()))
+                .Throws(new System.Runtime.InteropServices.COMException("RPC server unavailable", -2147023174));
+            var deadHolder = Holder("Dead");
+            deadHolder.Setup(x => x.Retrieve()).Returns(dead.Object);
+            var failing = new Mock<IConnectionStatusCallback>();
+            failing.Setup(x => x.OnStatusChanged(It.IsAny<SudoVpnConnectionStatus>())).Throws(new InvalidOperationException());
+            var failingHolder = Holder("Failing");
+            failingHolder.Setup(x => x.Retrieve()).Returns(failing.Object);
+            var holders = (List<IComCallbackHolder<IConnectionStatusCallback>>)typeof(DefaultVpnProvider)
+                .GetField("_callbackHolders", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+                .GetValue(provider);
+            holders.AddRange(new[] { failingHolder.Object, deadHolder.Object, liveHolder.Object });
+            var statusChanged = (ConnectionStatusChangedHandler)Delegate.CreateDelegate(
+                typeof(ConnectionStatusChangedHandler), provider, "AnnounceStatusUpdate");
+
+            statusChanged(Mock.Of<ISDK>(), VpnSDK.Enums.ConnectionStatus.CONNECTING, VpnSDK.Enums.ConnectionStatus.CONNECTED);
+
+            Assert.That(() => holders.Contains(deadHolder.Object), Is.False.After(5000, 20));
+            live.Verify(x => x.OnStatusChanged(SudoVpnConnectionStatus.Connected), Times.Once);
+            deadHolder.Verify(x => x.Dispose(), Times.Once);
+            Assert.That(holders, Is.EqualTo(new[] { failingHolder.Object, liveHolder.Object }));
+            failingHolder.Verify(x => x.Dispose(), Times.Never);
+        }
+
         [Test]
         public void ToVpnException_Tells_Rate_Limiting_And_Api_Key_Errors_Apart()
         {
