@@ -113,9 +113,7 @@ namespace NorroFen.SudoVpnProviderTests
             var second = Holder("Second");
             var third = Holder("Third");
             third.Setup(x => x.Dispose()).Throws(new InvalidOperationException());
-            var holders = (List<IComCallbackHolder<IConnectionStatusCallback>>)typeof(DefaultVpnProvider)
-                .GetField("_callbackHolders", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
-                .GetValue(provider);
+            var holders = CallbackHolders();
             holders.AddRange(new[] { first.Object, third.Object, second.Object });
 
             provider.Unsubscribe("FIRST");
@@ -138,20 +136,15 @@ namespace NorroFen.SudoVpnProviderTests
         public void Status_Change_Reaches_Every_Callback_And_Drops_Only_Holders_Of_Dead_Clients()
         {
             var live = new Mock<IConnectionStatusCallback>();
-            var liveHolder = Holder("Live");
-            liveHolder.Setup(x => x.Retrieve()).Returns(live.Object);
+            var liveHolder = Holder("Live", live.Object);
             var dead = new Mock<IConnectionStatusCallback>();
             dead.Setup(x => x.OnStatusChanged(It.IsAny<SudoVpnConnectionStatus>()))
                 .Throws(new System.Runtime.InteropServices.COMException("RPC server unavailable", -2147023174));
-            var deadHolder = Holder("Dead");
-            deadHolder.Setup(x => x.Retrieve()).Returns(dead.Object);
+            var deadHolder = Holder("Dead", dead.Object);
             var failing = new Mock<IConnectionStatusCallback>();
             failing.Setup(x => x.OnStatusChanged(It.IsAny<SudoVpnConnectionStatus>())).Throws(new InvalidOperationException());
-            var failingHolder = Holder("Failing");
-            failingHolder.Setup(x => x.Retrieve()).Returns(failing.Object);
-            var holders = (List<IComCallbackHolder<IConnectionStatusCallback>>)typeof(DefaultVpnProvider)
-                .GetField("_callbackHolders", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
-                .GetValue(provider);
+            var failingHolder = Holder("Failing", failing.Object);
+            var holders = CallbackHolders();
             holders.AddRange(new[] { failingHolder.Object, deadHolder.Object, liveHolder.Object });
             var statusChanged = (ConnectionStatusChangedHandler)Delegate.CreateDelegate(
                 typeof(ConnectionStatusChangedHandler), provider, "AnnounceStatusUpdate");
@@ -175,11 +168,17 @@ namespace NorroFen.SudoVpnProviderTests
             Assert.That(new APIException("Server error.").ToVpnException(), Is.TypeOf<VpnException>());
         }
 
-        static Mock<IComCallbackHolder<IConnectionStatusCallback>> Holder(string id)
+        static Mock<IComCallbackHolder<IConnectionStatusCallback>> Holder(string id, IConnectionStatusCallback callback = null)
         {
             var holder = new Mock<IComCallbackHolder<IConnectionStatusCallback>>();
             holder.Setup(x => x.Id).Returns(id);
+            holder.Setup(x => x.Retrieve()).Returns(callback);
             return holder;
         }
+
+        List<IComCallbackHolder<IConnectionStatusCallback>> CallbackHolders() =>
+            (List<IComCallbackHolder<IConnectionStatusCallback>>)typeof(DefaultVpnProvider)
+                .GetField("_callbackHolders", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+                .GetValue(provider);
     }
 }
