@@ -49,7 +49,7 @@ namespace Backend.UserApi
                 {
                     // When there is no error text, the raw result string becomes the message, for
                     // example "NOT_AUTHORIZED" style codes.
-                    var error = response.Error ?? response.RawResult;
+                    var error = string.IsNullOrEmpty(response.Error) ? response.RawResult : response.Error;
                     response.SetError(error);
                 }
 

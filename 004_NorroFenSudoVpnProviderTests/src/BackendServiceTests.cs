@@ -199,6 +199,19 @@ namespace NorroFen.SudoVpnProviderTests
             Assert.That(backend.NetworkRulesAsync(new NetworkRulesParams(carrier, nowhere, "hash")).Result.Rules, Is.Empty);
             Assert.That(backend.WireguardConnectAsync(new WireguardConnectParams("127.0.0.9", IPAddress.Parse("127.0.0.9"), "key")).Result.SessionId, Is.Null);
             Assert.That(backend.WireguardDisconnectAsync(new WireguardSessionParams("127.0.0.9", "session")).Result, Is.False);
+
+            // A server that takes connections and never answers: the request times out (after the
+            // manager's 25 seconds).
+            Process.Start("kill", $"-STOP {server.Id}").WaitForExit();
+            try
+            {
+                var slow = new Backend.UserApi.Model.ProvidedServer { Name = "us-nyc-1" };
+                Assert.That(backend.BypassDomainsAsync(new BypassDomainsParams(carrier, slow, "hash")).Result.Domains, Is.Empty);
+            }
+            finally
+            {
+                Process.Start("kill", $"-CONT {server.Id}").WaitForExit();
+            }
         }
 
         [Test]
@@ -272,6 +285,7 @@ namespace NorroFen.SudoVpnProviderTests
             Assert.That(Keys(new VpnPrivateGroup(carrier, "office")), Is.EqualTo("private_group=office"));
             Assert.That(Keys(new VpnServerCountry(carrier, "US", 2)), Is.EqualTo("country=US"));
             Assert.That(Keys(new OptimalLocationNode(carrier)), Is.Empty);
+            Assert.That(new OptimalLocationNode(carrier).IsAutomatic, Is.True);
         }
 
         [Test]

@@ -95,12 +95,15 @@ namespace Backend.UserApi.Misc {
                     if (address.IPAddress == null) {
                         throw new BackendAddressBlockedException($"The host {address.Address} have not resolved IP addresses.");
                     }
-                    // Any error on one IP moves on to the next IP. Only a TaskCanceledException
-                    // from outside this loop reaches the failover handler.
+                    // Any error on one IP moves on to the next IP. A timeout on the last IP
+                    // reaches the failover handler.
                     foreach (var ip in address.IPAddress) {
                         try {
                             // response will return only if we find available ip
                             return await PostAsyncInternal(uri, accessToken, ip).ConfigureAwait(false);
+                        }
+                        catch (TaskCanceledException) when (ip.Equals(address.IPAddress.Last())) {
+                            throw;
                         }
                         catch {
                             // ignored
@@ -134,6 +137,9 @@ namespace Backend.UserApi.Misc {
                         try {
                             // response will return only if we find available ip
                             return await GetAsyncInternal(uri, accessToken, ip).ConfigureAwait(false);
+                        }
+                        catch (TaskCanceledException) when (ip.Equals(address.IPAddress.Last())) {
+                            throw;
                         }
                         catch {
                             // ignored

@@ -406,7 +406,7 @@ namespace Backend.UserApi.Proxies
                 // here.
                 return BypassDomainsParams.ResponseMapper.FromResponse(responseBytes);
             }
-            catch (HttpRequestException)
+            catch (Exception e) when (e is HttpRequestException or TaskCanceledException)
             {
                 // Timeout or any other connection errors.
                 // Returning empty response to use the old data.
@@ -443,7 +443,7 @@ namespace Backend.UserApi.Proxies
                 string responseBytes = await response.Content.ReadAsStringAsync().ConfigureAwait(false);
                 return WireguardConnectParams.ResponseMapper.FromResponse(responseBytes);
             }
-            catch (HttpRequestException)
+            catch (Exception e) when (e is HttpRequestException or TaskCanceledException)
             {
                 // Timeout or any other connection errors.
                 // Returning empty response to use the old data.
@@ -473,7 +473,7 @@ namespace Backend.UserApi.Proxies
                 string responseBytes = await response.Content.ReadAsStringAsync().ConfigureAwait(false);
                 return WireguardSessionParams.UpdateResponseMapper.FromResponse(responseBytes);
             }
-            catch (HttpRequestException)
+            catch (Exception e) when (e is HttpRequestException or TaskCanceledException)
             {
                 // Timeout or any other connection errors.
                 // Returning empty response to use the old data.
@@ -502,7 +502,7 @@ namespace Backend.UserApi.Proxies
                 await response.Content.ReadAsStringAsync().ConfigureAwait(false);
                 return true;
             }
-            catch (HttpRequestException)
+            catch (Exception e) when (e is HttpRequestException or TaskCanceledException)
             {
                 // Timeout or any other connection errors.
                 return false;
@@ -528,7 +528,7 @@ namespace Backend.UserApi.Proxies
                 string responseBytes = await response.Content.ReadAsStringAsync().ConfigureAwait(false);
                 return NetworkRulesParams.ResponseMapper.FromResponse(responseBytes);
             }
-            catch (HttpRequestException)
+            catch (Exception e) when (e is HttpRequestException or TaskCanceledException)
             {
                 // Timeout or any other connection errors.
                 // Returning empty response to use the old data.

@@ -13,7 +13,7 @@ namespace Backend.UserApi.Model.Nodes
         {
         }
 
-        public override bool IsAutomatic => false;
+        public override bool IsAutomatic => true;
 
         public override string ServerRepresentation => string.Empty;
 
