@@ -7,8 +7,8 @@ namespace NorroFen.SudoVpnProviderConsole
     {
         static void Main(string[] args)
         {
-            // Outside an interactive session nothing runs, so as a real service Main returns
-            // without calling ServiceBase.Run.
+            // Outside an interactive session, as a deployed service, ServiceBase.Run hands the
+            // service to the Service Control Manager.
             if (Environment.UserInteractive)
             {
                 ServiceBase[] ServicesToRun;
@@ -22,6 +22,10 @@ namespace NorroFen.SudoVpnProviderConsole
                 // Blocks until Enter, despite the prompt saying any key.
                 Console.ReadLine();
                 service.Stop();
+            }
+            else
+            {
+                ServiceBase.Run(new ServiceBase[] { new DebuggerService() });
             }
         }
     }
