@@ -15,7 +15,9 @@ namespace NorroFen.SudoVpnProviderTests
         {
             var tests = Path.GetDirectoryName(typeof(DebuggerServiceTests).Assembly.Location);
             var folder = tests.Replace("004_NorroFenSudoVpnProviderTests", "003_NorroFenSudoVpnProviderConsole");
+            // mono-service refuses to start while its lock file exists.
             var lockFile = Path.Combine(Path.GetTempPath(), "DebuggerServiceTests.lock");
+            File.Delete(lockFile);
             var process = Process.Start(new ProcessStartInfo("mono-service", $"--debug \"-d:{folder}\" \"-l:{lockFile}\" NorroFen.SudoVpnProviderConsole.exe") { UseShellExecute = false, RedirectStandardOutput = true });
             try
             {
