@@ -124,7 +124,7 @@ namespace NorroFen.SudoVpnProviderExe
 
     /// <summary>
     /// Wraps CoInitializeEx and CoUninitialize in a using scope. CoUninitialize is called on
-    /// Dispose only when this scope's own CoInitializeEx returned S_OK.
+    /// Dispose only when this scope's own CoInitializeEx returned S_OK or S_FALSE.
     /// </summary>
     public sealed class ComApartmentScope : System.IDisposable
     {
@@ -160,10 +160,10 @@ namespace NorroFen.SudoVpnProviderExe
                     _initialized = true;
                     break;
 
-                // S_FALSE means the thread was already initialized in the same model. _initialized
-                // stays false, so Dispose will not call CoUninitialize for this scope.
+                // S_FALSE means the thread was already initialized in the same model. It still
+                // takes a reference, so Dispose calls CoUninitialize for this scope too.
                 case Ole32Constants.S_FALSE:
-                    // nop / _initialized == false
+                    _initialized = true;
                     break;
 
                 // RPC_E_CHANGED_MODE means the thread already has the other model. The existing
@@ -204,7 +204,7 @@ namespace NorroFen.SudoVpnProviderExe
     {
         /// <summary>
         /// This one list is shared by the COM entry points and by the status task, which reads it
-        /// and removes entries from it.
+        /// and removes entries from it; each of them locks it.
         /// </summary>
         private readonly System.Collections.Generic.List<IComCallbackHolder<IConnectionStatusCallback>> _callbackHolders = new System.Collections.Generic.List<IComCallbackHolder<IConnectionStatusCallback>>();
 
@@ -222,7 +222,12 @@ namespace NorroFen.SudoVpnProviderExe
                 // Dead sinks are collected first and removed after the loop, because removing from
                 // a List while enumerating it throws InvalidOperationException.
                 var badCallbacks = new System.Collections.Generic.List<IComCallbackHolder<IConnectionStatusCallback>>();
-                foreach (var holder in _callbackHolders)
+                IComCallbackHolder<IConnectionStatusCallback>[] holders;
+                lock (_callbackHolders)
+                {
+                    holders = _callbackHolders.ToArray();
+                }
+                foreach (var holder in holders)
                 {
                     try
                     {
@@ -246,12 +251,15 @@ namespace NorroFen.SudoVpnProviderExe
                     }
                 }
 
-                foreach (var badCallback in badCallbacks)
+                lock (_callbackHolders)
                 {
-                    // Each dead holder is disposed and then dropped, so no further updates are
-                    // attempted to it.
-                    badCallback?.Dispose();
-                    _callbackHolders.Remove(badCallback);
+                    foreach (var badCallback in badCallbacks)
+                    {
+                        // Each dead holder is disposed and then dropped, so no further updates are
+                        // attempted to it.
+                        badCallback?.Dispose();
+                        _callbackHolders.Remove(badCallback);
+                    }
                 }
             });
         }
@@ -689,20 +697,19 @@ namespace NorroFen.SudoVpnProviderExe
             }
 
             // Ids are compared case-insensitively, so "A1" and "a1" are the same subscriber.
-            if (_callbackHolders.Any(x => x.Id.Equals(id, System.StringComparison.InvariantCultureIgnoreCase)))
+            lock (_callbackHolders)
             {
-                Serilog.Log.Information("Already subscribed for id: " + id);
-                return true;
+                if (_callbackHolders.Any(x => x.Id.Equals(id, System.StringComparison.InvariantCultureIgnoreCase)))
+                {
+                    Serilog.Log.Information("Already subscribed for id: " + id);
+                    return true;
+                }
             }
 
             try
             {
                 var holder = new ComCallbackHolder<IConnectionStatusCallback>(id);
                 holder.Store(callback);
-
-                // The holder is added before the provider lookup. If that lookup fails and false
-                // is returned, the holder stays in the list.
-                _callbackHolders.Add(holder);
 
                 try
                 {
@@ -724,6 +731,12 @@ namespace NorroFen.SudoVpnProviderExe
                     return false;
                 }
 
+                // The holder is added only after the provider lookup, so a failed Subscribe
+                // leaves no holder behind and a retry with the same id attaches the handler.
+                lock (_callbackHolders)
+                {
+                    _callbackHolders.Add(holder);
+                }
                 return true;
             }
             catch (VpnSDK.BaseSDKException e)
@@ -746,13 +759,16 @@ namespace NorroFen.SudoVpnProviderExe
         {
             try
             {
-                // Find the holder for this id
-                var holder = _callbackHolders.FirstOrDefault(x => x.Id.Equals(id, System.StringComparison.InvariantCultureIgnoreCase));
-                if (holder != null)
+                lock (_callbackHolders)
                 {
-                    // Remove and dispose
-                    _callbackHolders.Remove(holder);
-                    holder?.Dispose();
+                    // Find the holder for this id
+                    var holder = _callbackHolders.FirstOrDefault(x => x.Id.Equals(id, System.StringComparison.InvariantCultureIgnoreCase));
+                    if (holder != null)
+                    {
+                        // Remove and dispose
+                        _callbackHolders.Remove(holder);
+                        holder?.Dispose();
+                    }
                 }
 
                 Serilog.Log.Debug($"Unsubscribed handler and callback for ID '{id}'.");
@@ -772,9 +788,13 @@ namespace NorroFen.SudoVpnProviderExe
 
                 // A snapshot is taken and the list cleared before disposing, so one failing
                 // Dispose does not stop the rest or leave entries behind.
-                var snapshot = _callbackHolders.ToList();
+                System.Collections.Generic.List<IComCallbackHolder<IConnectionStatusCallback>> snapshot;
+                lock (_callbackHolders)
+                {
+                    snapshot = _callbackHolders.ToList();
 
-                _callbackHolders.Clear();
+                    _callbackHolders.Clear();
+                }
 
                 foreach (var holder in snapshot)
                 {
