@@ -177,6 +177,7 @@ namespace obrovo
       catch (Exception e)
       {
         OnException(e, out string message);
+        throw;
       }
       RegisterCallbacks();
     }
