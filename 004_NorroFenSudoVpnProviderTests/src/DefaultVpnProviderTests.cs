@@ -223,12 +223,12 @@ namespace NorroFen.SudoVpnProviderTests
             // for this policy.
             isdkMock.VerifySet(x => x.AllowOnlyVPNConnectivity = false);
             defaultVpnProvider.SetKillSwitchOptions(accessToken, onlyLan);
-            // VerifySet looks at every set made so far, so the later checks that expect true pass
-            // on the calls made by each policy in turn, not just the most recent one.
+            // VerifySet looks at every set made so far, so the only-VPN check counts the second
+            // true set, made by that policy after the one made by only-LAN.
             isdkMock.VerifySet(x => x.AllowOnlyVPNConnectivity = true);
             isdkMock.VerifySet(x => x.AllowLANTraffic = true);
             defaultVpnProvider.SetKillSwitchOptions(accessToken, onlyVpnNoLan);
-            isdkMock.VerifySet(x => x.AllowOnlyVPNConnectivity = true);
+            isdkMock.VerifySet(x => x.AllowOnlyVPNConnectivity = true, Times.Exactly(2));
             // OnlyVpn maps to (true, false) and OnlyLan maps to (true, true).
             isdkMock.VerifySet(x => x.AllowLANTraffic = false);
         }
@@ -307,8 +307,8 @@ namespace NorroFen.SudoVpnProviderTests
         [Test]
         public void GetConnectedDate_Return_Max_When_Provider_Not_Initialized()
         {
-            // Setup did give the singleton a provider, but ConnectedDate was never set, so this
-            // hits the same MaxValue fallback.
+            // Setup gave the singleton a provider; this test takes it away again.
+            vpnProvider.Provider = null;
             Assert.That(defaultVpnProvider.GetConnectedDate(accessToken) == DateTime.MaxValue);
         }
 
