@@ -295,9 +295,9 @@ namespace obrovo
       if ((args as ConnectionError) != null)
         Log.Error("ErrorRaised: Connection error {0}", (args as ConnectionError).Ip);
       if ((args as ApiProxyError) != null)
-        Log.Error("ErrorRaised: Proxy error {0}", (args as ApiProxyError));
+        Log.Error("ErrorRaised: Proxy error {0}", args);
       if ((args as ApiHttpError) != null)
-        Log.Error("ErrorRaised: Http error {0}, status code {1}, request uri {2}", (args as ApiHttpError), (args as ApiHttpError)?.HttpResponse?.StatusCode, (args as ApiHttpError)?.RequestUri);
+        Log.Error("ErrorRaised: Http error {0}, status code {1}, request uri {2}", args, (args as ApiHttpError)?.HttpResponse?.StatusCode, (args as ApiHttpError)?.RequestUri);
       opException = args.SystemException;
       Log.Error("ErrorRaised: Expcetion {0}", args.SystemException);
     }
@@ -313,16 +313,16 @@ namespace obrovo
     {
       message = e.Message;
       VpnSdkResultWl code = VpnSdkResultWl.Exception;
-      if (e is AggregateException e0)
+      if (e is AggregateException aggregateException)
       {
         // Returns the first code from the inner exceptions that is not Ok. message holds the text
         // of the last inner exception visited.
         VpnSdkResultWl resultCode = VpnSdkResultWl.Ok;
-        foreach (Exception ex in e0.InnerExceptions)
+        foreach (Exception ex in aggregateException.InnerExceptions)
         {
-          VpnSdkResultWl x = OnException(ex, out message);
+          VpnSdkResultWl innerCode = OnException(ex, out message);
           if (resultCode == VpnSdkResultWl.Ok)
-            resultCode = x;
+            resultCode = innerCode;
         }
         return resultCode;
       }
@@ -338,10 +338,10 @@ namespace obrovo
         // AccountStatus is shifted so that its value 1 maps to 741, 2 to 742, and so on.
         code = (VpnSdkResultWl)((int)ie.AccountStatus.Value - 1 + 741);
       }
-      else if (e is BaseSDKException se0)
+      else if (e is BaseSDKException sdkException)
       {
         // The SDK exception type is shifted by 701, so Type 0 maps to 701.
-        code = (VpnSdkResultWl)((int)se0.Type + 1 + 700);
+        code = (VpnSdkResultWl)((int)sdkException.Type + 1 + 700);
       }
       else if (e.GetType().Name == "VpnApiException")
       {
@@ -361,17 +361,17 @@ namespace obrovo
 
       if (e.InnerException != null)
       {
-        VpnSdkResultWl x0 = OnException(e.InnerException, out message);
+        VpnSdkResultWl innerCode = OnException(e.InnerException, out message);
         // The inner exception's code wins over the outer one unless it is one of these generic
         // codes or the outer code is ApiAuthenticationError. Either way, message ends up holding
         // the innermost exception's text.
-        if ((x0 != VpnSdkResultWl.Exception)
-            && (x0 != VpnSdkResultWl.NoneAPIException)
-            && (x0 != VpnSdkResultWl.UnknownApiError)
-            && (x0 != VpnSdkResultWl.UnknownAPIException)
+        if ((innerCode != VpnSdkResultWl.Exception)
+            && (innerCode != VpnSdkResultWl.NoneAPIException)
+            && (innerCode != VpnSdkResultWl.UnknownApiError)
+            && (innerCode != VpnSdkResultWl.UnknownAPIException)
             && (code != VpnSdkResultWl.ApiAuthenticationError)
         )
-          return x0;
+          return innerCode;
       }
 
       return code;
@@ -623,10 +623,10 @@ namespace obrovo
             sdk.SplitTunnelMode = SplitTunnelMode.Enabled;
             foreach (var domain in domains)
             {
-                SplitTunnelDomain dom0 = new SplitTunnelDomain(domain, false);
+                SplitTunnelDomain splitTunnelDomain = new SplitTunnelDomain(domain, false);
                 // Each domain also covers its subdomains, so example.com covers mail.example.com.
-                dom0.IncludeAllSubdomains = true;
-                list.Add(dom0);
+                splitTunnelDomain.IncludeAllSubdomains = true;
+                list.Add(splitTunnelDomain);
             }
         }
         // When domains is empty but apps remain, the domain list is replaced with an empty one and
@@ -665,8 +665,7 @@ namespace obrovo
             {
                 // The display name is the file name without extension, so C:\Apps\chat.exe gives
                 // chat.
-                SplitTunnelApp app0 = new SplitTunnelApp(Path.GetFileNameWithoutExtension(app), app);
-                list.Add(app0);
+                list.Add(new SplitTunnelApp(Path.GetFileNameWithoutExtension(app), app));
             }
         }
         sdk.SplitTunnelAllowedApps = list;
