@@ -65,7 +65,6 @@ namespace Backend.UserApi.Proxies
             queryParams.AddRange(staticParams);
             Uri requestUri = new Uri(HttpClientManager.CurrentBaseUri, LoginPath).BuildUrlParameters(queryParams.ToArray());
 
-            var url = requestUri.BuildUrlParameters();
             if (logger != null)
             {
                 // Only the scheme, host and path are logged, so the query string with its access
@@ -401,10 +400,10 @@ namespace Backend.UserApi.Proxies
                 // kind and a hash.
                 var requestUri = PathHelper.CreateRemoteFileUri(parameters.Carrier, parameters.Server, "bpl", parameters.Hash);
                 var response = await HttpClientManager.GetAsync(requestUri).ConfigureAwait(false);
-                string responseBytes = await response.Content.ReadAsStringAsync().ConfigureAwait(false);
+                string responseText = await response.Content.ReadAsStringAsync().ConfigureAwait(false);
                 // The raw body text goes to the mapper unchanged; the status code is not checked
                 // here.
-                return BypassDomainsParams.ResponseMapper.FromResponse(responseBytes);
+                return BypassDomainsParams.ResponseMapper.FromResponse(responseText);
             }
             catch (Exception e) when (e is HttpRequestException or TaskCanceledException)
             {
@@ -440,8 +439,8 @@ namespace Backend.UserApi.Proxies
                         content,
                         parameters.ResolvedServerAddress)
                     .ConfigureAwait(false);
-                string responseBytes = await response.Content.ReadAsStringAsync().ConfigureAwait(false);
-                return WireguardConnectParams.ResponseMapper.FromResponse(responseBytes);
+                string responseText = await response.Content.ReadAsStringAsync().ConfigureAwait(false);
+                return WireguardConnectParams.ResponseMapper.FromResponse(responseText);
             }
             catch (Exception e) when (e is HttpRequestException or TaskCanceledException)
             {
@@ -470,8 +469,8 @@ namespace Backend.UserApi.Proxies
                 // Unlike connect, update and disconnect use the plain POST with no resolved
                 // address.
                 var response = await HttpClientManager.PostAsync(requestUri, content).ConfigureAwait(false);
-                string responseBytes = await response.Content.ReadAsStringAsync().ConfigureAwait(false);
-                return WireguardSessionParams.UpdateResponseMapper.FromResponse(responseBytes);
+                string responseText = await response.Content.ReadAsStringAsync().ConfigureAwait(false);
+                return WireguardSessionParams.UpdateResponseMapper.FromResponse(responseText);
             }
             catch (Exception e) when (e is HttpRequestException or TaskCanceledException)
             {
@@ -525,8 +524,8 @@ namespace Backend.UserApi.Proxies
                 // Same remote-file scheme as the bypass list, with the "cnl" kind.
                 var requestUri = PathHelper.CreateRemoteFileUri(parameters.Carrier, parameters.Server, "cnl", parameters.Hash);
                 var response = await HttpClientManager.GetAsync(requestUri).ConfigureAwait(false);
-                string responseBytes = await response.Content.ReadAsStringAsync().ConfigureAwait(false);
-                return NetworkRulesParams.ResponseMapper.FromResponse(responseBytes);
+                string responseText = await response.Content.ReadAsStringAsync().ConfigureAwait(false);
+                return NetworkRulesParams.ResponseMapper.FromResponse(responseText);
             }
             catch (Exception e) when (e is HttpRequestException or TaskCanceledException)
             {
@@ -553,7 +552,6 @@ namespace Backend.UserApi.Proxies
 
             Uri requestUri = new Uri(HttpClientManager.CurrentBaseUri, FeedbackPath).BuildUrlParameters(queryParams.ToArray());
 
-            var url = requestUri.BuildUrlParameters();
             if (logger != null)
             {
                 logger.LogTrace("Sending request: {Uri}", requestUri.GetLeftPart(UriPartial.Path));
