@@ -6,17 +6,17 @@ namespace NorroFen.SudoVpnProviderExe
     {
         public AccessTokenException() : base("Access Token Exception.")
         {
-            this.HResult = ExceptionHelper.MakeHResult(4, 0);
+            this.HResult = ExceptionHelper.MakeHResult(VpnHResult.Facility.FACILITY_ITF, VpnHResult.Codes.DEFAULT);
         }
 
         public AccessTokenException(string message) : base(message)
         {
-            this.HResult = ExceptionHelper.MakeHResult(4, 0);
+            this.HResult = ExceptionHelper.MakeHResult(VpnHResult.Facility.FACILITY_ITF, VpnHResult.Codes.DEFAULT);
         }
 
         public AccessTokenException(string message, Exception inner) : base(message, inner)
         {
-            this.HResult = ExceptionHelper.MakeHResult(4, 0);
+            this.HResult = ExceptionHelper.MakeHResult(VpnHResult.Facility.FACILITY_ITF, VpnHResult.Codes.DEFAULT);
         }
     }
 }

@@ -6,17 +6,17 @@ namespace NorroFen.SudoVpnProviderExe
     {
         public NetworkUnavailableException() : base("Network unavailable.")
         {
-            this.HResult = ExceptionHelper.MakeHResult(4, 1011);
+            this.HResult = ExceptionHelper.MakeHResult(VpnHResult.Facility.FACILITY_ITF, VpnHResult.Codes.NETWORK_UNAVAILABLE);
         }
 
         public NetworkUnavailableException(string message) : base(message)
         {
-            this.HResult = ExceptionHelper.MakeHResult(4, 1011);
+            this.HResult = ExceptionHelper.MakeHResult(VpnHResult.Facility.FACILITY_ITF, VpnHResult.Codes.NETWORK_UNAVAILABLE);
         }
 
         public NetworkUnavailableException(string message, Exception inner) : base(message, inner)
         {
-            this.HResult = ExceptionHelper.MakeHResult(4, 1011);
+            this.HResult = ExceptionHelper.MakeHResult(VpnHResult.Facility.FACILITY_ITF, VpnHResult.Codes.NETWORK_UNAVAILABLE);
         }
     }
 }

@@ -6,17 +6,17 @@ namespace NorroFen.SudoVpnProviderExe
     {
         public ProtocolNotSupportedException() : base("The Network Protocol is not supported by this Vpn Provider.")
         {
-            this.HResult = ExceptionHelper.MakeHResult(4, 1010);
+            this.HResult = ExceptionHelper.MakeHResult(VpnHResult.Facility.FACILITY_ITF, VpnHResult.Codes.PROTOCOL_NOT_SUPPORTED);
         }
 
         public ProtocolNotSupportedException(string message) : base(message)
         {
-            this.HResult = ExceptionHelper.MakeHResult(4, 1010);
+            this.HResult = ExceptionHelper.MakeHResult(VpnHResult.Facility.FACILITY_ITF, VpnHResult.Codes.PROTOCOL_NOT_SUPPORTED);
         }
 
         public ProtocolNotSupportedException(string message, Exception inner) : base(message, inner)
         {
-            this.HResult = ExceptionHelper.MakeHResult(4, 1010);
+            this.HResult = ExceptionHelper.MakeHResult(VpnHResult.Facility.FACILITY_ITF, VpnHResult.Codes.PROTOCOL_NOT_SUPPORTED);
         }
     }
 }

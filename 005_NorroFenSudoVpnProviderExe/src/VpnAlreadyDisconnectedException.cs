@@ -6,17 +6,17 @@ namespace NorroFen.SudoVpnProviderExe
     {
         public VpnAlreadyDisconnectedException() : base("Vpn already disconnected.")
         {
-            this.HResult = ExceptionHelper.MakeHResult(4, 1004);
+            this.HResult = ExceptionHelper.MakeHResult(VpnHResult.Facility.FACILITY_ITF, VpnHResult.Codes.ALREADY_DISCONNECTED);
         }
 
         public VpnAlreadyDisconnectedException(string message) : base(message)
         {
-            this.HResult = ExceptionHelper.MakeHResult(4, 1004);
+            this.HResult = ExceptionHelper.MakeHResult(VpnHResult.Facility.FACILITY_ITF, VpnHResult.Codes.ALREADY_DISCONNECTED);
         }
 
         public VpnAlreadyDisconnectedException(string message, Exception inner) : base(message, inner)
         {
-            this.HResult = ExceptionHelper.MakeHResult(4, 1004);
+            this.HResult = ExceptionHelper.MakeHResult(VpnHResult.Facility.FACILITY_ITF, VpnHResult.Codes.ALREADY_DISCONNECTED);
         }
     }
 }

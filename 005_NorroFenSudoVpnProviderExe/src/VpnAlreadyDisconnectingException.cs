@@ -6,17 +6,17 @@ namespace NorroFen.SudoVpnProviderExe
     {
         public VpnAlreadyDisconnectingException() : base("Vpn already disconnecting.")
         {
-            this.HResult = ExceptionHelper.MakeHResult(4, 1003);
+            this.HResult = ExceptionHelper.MakeHResult(VpnHResult.Facility.FACILITY_ITF, VpnHResult.Codes.ALREADY_DISCONNECTING);
         }
         
         public VpnAlreadyDisconnectingException(string message) : base(message)
         { 
-            this.HResult = ExceptionHelper.MakeHResult(4, 1003); ;
+            this.HResult = ExceptionHelper.MakeHResult(VpnHResult.Facility.FACILITY_ITF, VpnHResult.Codes.ALREADY_DISCONNECTING);
         }
 
         public VpnAlreadyDisconnectingException(string message, Exception inner) : base(message, inner)
         {
-            this.HResult = ExceptionHelper.MakeHResult(4, 1003);
+            this.HResult = ExceptionHelper.MakeHResult(VpnHResult.Facility.FACILITY_ITF, VpnHResult.Codes.ALREADY_DISCONNECTING);
         }
     }
 }

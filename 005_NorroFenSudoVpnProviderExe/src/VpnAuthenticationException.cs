@@ -6,17 +6,17 @@ namespace NorroFen.SudoVpnProviderExe
     {
         public VpnAuthenticationException() : base("Invalid username or password.")
         {
-            this.HResult = ExceptionHelper.MakeHResult(4, 1006);
+            this.HResult = ExceptionHelper.MakeHResult(VpnHResult.Facility.FACILITY_ITF, VpnHResult.Codes.AUTHENTICATION_EXCEPTION);
         }
         
         public VpnAuthenticationException(string message) : base(message)
         {
-            this.HResult = ExceptionHelper.MakeHResult(4, 1006); 
+            this.HResult = ExceptionHelper.MakeHResult(VpnHResult.Facility.FACILITY_ITF, VpnHResult.Codes.AUTHENTICATION_EXCEPTION); 
         }
 
         public VpnAuthenticationException(string message, Exception inner) : base(message, inner)
         {
-            this.HResult = ExceptionHelper.MakeHResult(4, 1006); 
+            this.HResult = ExceptionHelper.MakeHResult(VpnHResult.Facility.FACILITY_ITF, VpnHResult.Codes.AUTHENTICATION_EXCEPTION); 
         }
     }
 }

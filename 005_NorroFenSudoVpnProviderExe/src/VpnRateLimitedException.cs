@@ -6,17 +6,17 @@ namespace NorroFen.SudoVpnProviderExe
     {
         public VpnRateLimitedException() : base("Vpn is being rate limited.")
         {
-            this.HResult = ExceptionHelper.MakeHResult(4, 1007);
+            this.HResult = ExceptionHelper.MakeHResult(VpnHResult.Facility.FACILITY_ITF, VpnHResult.Codes.TOO_MANY_INVALID_REQUESTS);
         }
 
         public VpnRateLimitedException(string message) : base(message)
         {
-            this.HResult = ExceptionHelper.MakeHResult(4, 1007);
+            this.HResult = ExceptionHelper.MakeHResult(VpnHResult.Facility.FACILITY_ITF, VpnHResult.Codes.TOO_MANY_INVALID_REQUESTS);
         }
 
         public VpnRateLimitedException(string message, Exception inner) : base(message, inner)
         {
-            this.HResult = ExceptionHelper.MakeHResult(4, 1007);
+            this.HResult = ExceptionHelper.MakeHResult(VpnHResult.Facility.FACILITY_ITF, VpnHResult.Codes.TOO_MANY_INVALID_REQUESTS);
         }
     }
 }
