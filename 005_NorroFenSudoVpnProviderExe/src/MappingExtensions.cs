@@ -54,9 +54,8 @@ namespace NorroFen.SudoVpnProviderExe
                 Country = location.CountryCode.ToIsoCountryCode(),
                 Region = location.City
             };
-            if (location is IRegion)
+            if (location is IRegion reg)
             {
-                var reg = (IRegion)location;
                 loc.Load = reg.Load != null ? (int)reg.Load : -1;
                 loc.Coordinates = new SudoVpnServerCoordinates
                 {

@@ -70,9 +70,9 @@ namespace NorroFen.SudoVpnProviderExe
             {
                 throw ExceptionHelper.ToVpnException(e);
             }
-            catch (Exception e2)
+            catch (Exception e)
             {
-                Serilog.Log.Error("Error Initialising Vpn Provider. " + e2.Message);
+                Serilog.Log.Error("Error Initialising Vpn Provider. " + e.Message);
                 throw;
             }
         }

@@ -33,18 +33,18 @@ namespace NorroFen.SudoVpnProviderExe
 
                 if (version != 1)
                 {
-                    var message1 = $"Token version not supported: {version}, expected version 1.";
-                    Serilog.Log.Error(message1);
-                    throw new AccessTokenException(message1);
+                    var message = $"Token version not supported: {version}, expected version 1.";
+                    Serilog.Log.Error(message);
+                    throw new AccessTokenException(message);
                 }
 
                 // The comparison is ordinal and case-sensitive, so the product id must match
                 // exactly.
                 if (ein != "ZALNEVEL")
                 {
-                    var message2 = "Invalid token - contact support.";
-                    Serilog.Log.Error(message2);
-                    throw new AccessTokenException(message2);
+                    var message = "Invalid token - contact support.";
+                    Serilog.Log.Error(message);
+                    throw new AccessTokenException(message);
                 }
 
                 var accessToken = DeserializeToken(data);
@@ -130,8 +130,8 @@ namespace NorroFen.SudoVpnProviderExe
     {
         public enum ApartmentState
         {
-            MultiThreaded = 0x0,
-            SingleThreaded = 0x2
+            MultiThreaded = Ole32Constants.COINIT_MULTITHREADED,
+            SingleThreaded = Ole32Constants.COINIT_APARTMENTTHREADED
         }
 
         [System.Runtime.InteropServices.DllImport("ole32.dll")]
@@ -233,9 +233,9 @@ namespace NorroFen.SudoVpnProviderExe
                     {
                         Serilog.Log.Debug("Sending status update to subscriber with id: " + holder.Id);
 
-                        var celSdkStatus = MapConnectionStatus(@new);
+                        var sudoStatus = MapConnectionStatus(@new);
 
-                        holder.Retrieve().OnStatusChanged(celSdkStatus);
+                        holder.Retrieve().OnStatusChanged(sudoStatus);
                     }
                     catch (System.Runtime.InteropServices.COMException e)
                     {
