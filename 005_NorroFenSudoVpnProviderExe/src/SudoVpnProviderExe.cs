@@ -217,8 +217,6 @@ namespace NorroFen.SudoVpnProviderExe
             using var com = new ComApartmentScope();
             var task = System.Threading.Tasks.Task.Run(() =>
             {
-                Serilog.Log.Debug($"VPN Status Update: {@new}. Sending to {_callbackHolders.Count()} subscribers.");
-
                 // Dead sinks are collected first and removed after the loop, because removing from
                 // a List while enumerating it throws InvalidOperationException.
                 var badCallbacks = new System.Collections.Generic.List<IComCallbackHolder<IConnectionStatusCallback>>();
@@ -227,6 +225,8 @@ namespace NorroFen.SudoVpnProviderExe
                 {
                     holders = _callbackHolders.ToArray();
                 }
+                Serilog.Log.Debug($"VPN Status Update: {@new}. Sending to {holders.Length} subscribers.");
+
                 foreach (var holder in holders)
                 {
                     try
